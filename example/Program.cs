@@ -2,7 +2,6 @@
 // one GameObject in dependency order, sets up one recipe, a player and the crafting window, then runs one frame
 // for each command read from standard input and prints the window's state.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using HarmonyLib;
 using MultiCraft;
@@ -31,7 +30,7 @@ public class Host
     public readonly InventoryGui Gui;
     public readonly CraftView View;
     public readonly HintBar Hints = new();
-    public bool Open;
+    private bool _open;
 
     public Host()
     {
@@ -56,26 +55,26 @@ public class Host
 #endif
 
     // One frame of the game with the inventory open or closed.
-    public void Frame()
+    private void Frame()
     {
-        if (Open)
+        if (_open)
         {
             View.PadTick();
         }
 
         Gui.UpdateRecipe(Player, 0.5f);
-        View.Tick(Open);
+        View.Tick(_open);
         Pad.Pressed.Clear();
     }
 
     // Runs one command, a leading shift or ctrl holding that key through it, and tells what it shows.
     public string Do(string line)
     {
-        var words = new Queue<string>(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
-        for (; words.Count > 0 && words.Peek() is "shift" or "ctrl"; words.Dequeue())
+        var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries).Append("").Append("").ToList();
+        for (; words[0] is "shift" or "ctrl"; words.RemoveAt(0))
         {
-            Input.Held.Add(words.Peek() == "shift" ? KeyCode.LeftShift : KeyCode.LeftControl);
-            if (words.Peek() == "shift")
+            Input.Held.Add(words[0] == "shift" ? KeyCode.LeftShift : KeyCode.LeftControl);
+            if (words[0] == "shift")
             {
                 ZInput.Held.Add("AltPlace");
             }
@@ -83,7 +82,7 @@ public class Host
 
         try
         {
-            return Run(words.Count > 0 ? words.Dequeue() : "", words.Count > 0 ? words.Dequeue() : "");
+            return Run(words[0], words[1]);
         }
         finally
         {
@@ -104,7 +103,7 @@ public class Host
         switch (command)
         {
             case "open" or "close":
-                Open = command == "open";
+                _open = command == "open";
                 break;
             case "plus" or "minus":
                 Stepper?.Find(command).gameObject.GetComponent<Button>().Press();
@@ -153,20 +152,14 @@ public class Host
     private string Status()
     {
         var stepper = Stepper;
+        string On(string name) => stepper.Find(name).gameObject.GetComponent<CanvasGroup>()?.interactable == false ? "off" : "on";
         string shown = stepper && stepper.gameObject.activeInHierarchy
-            ? $"{stepper.Find("amount").gameObject.GetComponent<TextMeshProUGUI>().text} (minus {On(stepper.Find("minus"))}, plus {On(stepper.Find("plus"))})"
+            ? $"{stepper.Find("amount").gameObject.GetComponent<TextMeshProUGUI>().text} (minus {On("minus")}, plus {On("plus")})"
             : "hidden";
-        var button = View._button;
-        string made = string.Join(", ", Recipe.m_resources.Keys.Select(name => $"{name} {Player.Count(name)}"));
         return $"amount {Gui.m_multiCraftAmount} | stepper {shown} | craft button {(Gui.m_craftButton.interactable ? "on" : "off")}"
-               + $" width {button?.Root.sizeDelta.x} label '{button?.Label.text}' | focus {View._focus}"
-               + $" | held {made} | made {Player.Count(Recipe.m_item)}";
-    }
-
-    private static string On(RectTransform rect)
-    {
-        var group = rect.gameObject.GetComponent<CanvasGroup>();
-        return group == null || group.interactable ? "on" : "off";
+               + $" width {View._button?.Root.sizeDelta.x} label '{View._button?.Label.text}' | focus {View._focus} | held "
+               + string.Join(", ", Recipe.m_resources.Keys.Select(name => $"{name} {Player.Count(name)}"))
+               + $" | made {Player.Count(Recipe.m_item)}";
     }
 
     private string HintLine() =>

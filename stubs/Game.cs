@@ -2,7 +2,6 @@
 // and items. Buttons read as held are the ones the host holds.
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,7 +16,7 @@ public class InventoryGui : MonoBehaviour
     public float m_craftDuration = 1f;
     public int m_multiCraftAmount = 1;
     public Button m_craftButton;
-    public RecipeSelection m_selectedRecipe;
+    public (Recipe Recipe, ItemDrop.ItemData ItemData) m_selectedRecipe;
 
     private bool m_multiCraft;
 
@@ -28,7 +27,6 @@ public class InventoryGui : MonoBehaviour
         m_craftButton.onClick = OnCraftPressed;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void UpdateRecipe(Player player, float dt)
     {
         if (ZInput.GetButton("AltPlace") || ZInput.GetButton("JoyLStick"))
@@ -54,18 +52,11 @@ public class InventoryGui : MonoBehaviour
         player.m_items[recipe.m_item] = player.Count(recipe.m_item) + amount;
     }
 
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public void OnCraftPressed()
     {
         m_multiCraft = ZInput.GetButton("AltPlace") || ZInput.GetButton("JoyLStick");
         m_craftTimer = 0f;
     }
-}
-
-public struct RecipeSelection
-{
-    public Recipe Recipe;
-    public ItemDrop.ItemData ItemData;
 }
 
 public static class ZInput
@@ -99,10 +90,7 @@ public class ZoneSystem
     public bool GetGlobalKey(GlobalKeys key) => m_globalKeys.Contains(key);
 }
 
-public enum GlobalKeys
-{
-    NoCraftCost,
-}
+public enum GlobalKeys { NoCraftCost }
 
 public class Recipe : Object
 {
@@ -113,7 +101,5 @@ public class Recipe : Object
 
 public class ItemDrop
 {
-    public class ItemData
-    {
-    }
+    public class ItemData { }
 }

@@ -3,7 +3,6 @@
 // NATIVE_STEPPER, the view has its own amount stepper.
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
 using BepInEx;
 using SeneaLUI.Components;
 using SeneaLUI.Core;
@@ -41,23 +40,17 @@ namespace SeneaLUI.Inv
         public readonly InventoryGui _gui;
         public RectTransform _panel = Ui.TL(null, "craft_panel", 0f, 0f, 340f, 400f);
         public Tb _button;
-        public bool _applied = true;
-        public bool _shown;
-        public bool _tab = true;
+        public bool _applied = true, _shown, _tab = true, _dGhost;
         public Recipe _dRecipe;
         public ItemDrop.ItemData _dItem;
-        public bool _dGhost;
-        public float _detailX = 20f;
-        public float _detailW = 300f;
+        public float _detailX = 20f, _detailW = 300f;
         // 0 the recipe list, 1 the detail; the d-pad moves between them.
         public int _focus;
 
-        private RectTransform _detail;
-        private RectTransform _multiHost;
+        private RectTransform _detail, _multiHost;
 
         public CraftView(InventoryGui gui) => _gui = gui;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Tick(bool open)
         {
             _shown = open;
@@ -67,7 +60,6 @@ namespace SeneaLUI.Inv
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void PadTick()
         {
             Vector2Int dir = Pad.Dir();
@@ -77,7 +69,6 @@ namespace SeneaLUI.Inv
 #endif
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void BuildDetail()
         {
             Object.Destroy(_detail?.gameObject);
@@ -95,7 +86,6 @@ namespace SeneaLUI.Inv
 #endif
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private void TickDetail()
         {
             if (!_detail || _dRecipe != _gui.m_selectedRecipe.Recipe || _dItem != _gui.m_selectedRecipe.ItemData)
@@ -126,11 +116,9 @@ namespace SeneaLUI.Inv
         public readonly RectTransform _root = Ui.TL(null, "hint_bar", 0f, 0f, 0f, 24f);
         public readonly List<Item> _items = new();
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Build() => Lay("Select", CraftHint(), "Close");
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public void BuildPadCraft() => Lay("Select", CraftHint(), "Back", "Tab");
+        public void BuildPadCraft() => Lay("Select", CraftHint(), "Back", "Next tab");
 
         private static string CraftHint() => string.Format(Loc.HintCraft, InventoryGui.instance.m_multiCraftAmount);
 
@@ -169,7 +157,6 @@ namespace SeneaLUI.Core
 {
     public static class Ui
     {
-        // A child rect placed from the parent's top left.
         public static RectTransform TL(RectTransform parent, string name, float x, float y, float width, float height)
         {
             var rect = new GameObject(name).AddComponent<RectTransform>();
@@ -198,7 +185,6 @@ namespace SeneaLUI.Core
 
         public static bool DownRaw(string name) => Pressed.Contains(name);
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static Vector2Int Dir() => new(Axis("JoyDPadRight", "JoyDPadLeft"), Axis("JoyDPadUp", "JoyDPadDown"));
 
         private static int Axis(string plus, string minus) => (DownRaw(plus) ? 1 : 0) - (DownRaw(minus) ? 1 : 0);
@@ -212,7 +198,6 @@ namespace SeneaLUI.Core
 
 namespace SeneaLUI.Components
 {
-    // A text button.
     public class Tb
     {
         public readonly RectTransform Root;

@@ -107,34 +107,23 @@ namespace UnityEngine
     public class CanvasGroup : Component
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
+        public bool interactable = true, blocksRaycasts = true;
     }
 
     public struct Vector2
     {
-        public float x;
-        public float y;
+        public float x, y;
 
-        public Vector2(float x, float y)
-        {
-            this.x = x;
-            this.y = y;
-        }
+        public Vector2(float x, float y) => (this.x, this.y) = (x, y);
 
         public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
     }
 
     public struct Vector2Int
     {
-        public int x;
-        public int y;
+        public int x, y;
 
-        public Vector2Int(int x, int y)
-        {
-            this.x = x;
-            this.y = y;
-        }
+        public Vector2Int(int x, int y) => (this.x, this.y) = (x, y);
 
         public static Vector2Int zero => new(0, 0);
     }
@@ -143,20 +132,10 @@ namespace UnityEngine
     {
         public float r, g, b, a;
 
-        public Color(float r, float g, float b, float a)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
-        }
+        public Color(float r, float g, float b, float a) => (this.r, this.g, this.b, this.a) = (r, g, b, a);
     }
 
-    public enum KeyCode
-    {
-        LeftShift,
-        LeftControl,
-    }
+    public enum KeyCode { LeftShift, LeftControl }
 
     public static class Input
     {
@@ -193,10 +172,5 @@ namespace TMPro
         public UnityEngine.Color color;
     }
 
-    public enum TextAlignmentOptions
-    {
-        Top,
-        Left,
-        Center,
-    }
+    public enum TextAlignmentOptions { Top, Left, Center }
 }

@@ -18,16 +18,7 @@ public class PluginTests : IDisposable
     public void Dispose() => UnityEngine.Object.Destroy(_host.Mods);
 
     // Runs the commands and returns the status after the last.
-    private string Run(params string[] commands)
-    {
-        string status = null;
-        foreach (string command in commands)
-        {
-            status = _host.Do(command);
-        }
-
-        return status;
-    }
+    private string Run(params string[] commands) => commands.Aggregate("", (_, command) => _host.Do(command));
 
     private int Amount(params string[] commands)
     {
@@ -93,7 +84,7 @@ public class PluginTests : IDisposable
     }
 
     [Fact]
-    public void StepperButtonsStepByOneByTheBulkStepOrToTheEnds()
+    public void StepperButtonsStepByOneByTheBulkStepOrToTheEndsAnd99WithoutRequirements()
     {
         _host.Do("have 30");
         Assert.Equal(2, Amount("open", "plus"));
@@ -102,6 +93,9 @@ public class PluginTests : IDisposable
         Assert.Equal(14, Amount("minus"));
         Assert.Equal(4, Amount("shift minus"));
         Assert.Equal(1, Amount("ctrl minus"));
+
+        _host.Recipe.m_resources.Clear();
+        Assert.Equal(99, Amount("ctrl plus"));
     }
 
     [Fact]
@@ -174,13 +168,6 @@ public class PluginTests : IDisposable
         _host.Gui.m_craftButton.Press();
         Assert.Contains("stepper 2 (minus off, plus off)", _host.Do("open"));
         Assert.Equal(2, Amount("minus"));
-    }
-
-    [Fact]
-    public void CtrlPlusGoesTo99WithoutRequirements()
-    {
-        _host.Recipe.m_resources.Clear();
-        Assert.Equal(99, Amount("open", "ctrl plus"));
     }
 
     [Fact]
