@@ -76,7 +76,10 @@ public class PluginTests : IDisposable
         Assert.Equal(view._detailW - 134f, view._button.Root.sizeDelta.x);
         Assert.Equal(view._detailX + view._detailW - 120f, _host.Stepper.anchoredPosition.x);
         Assert.Equal(view._button.Root.anchoredPosition.y, _host.Stepper.anchoredPosition.y);
-        Assert.False(view._panel.Find("detail").Find("multi_host").gameObject.activeSelf);
+        var multiHost = view._panel.Find("detail").Find("multi_host").gameObject;
+        multiHost.SetActive(true);
+        _host.Do("open");
+        Assert.False(multiHost.activeSelf);
 
         _host.Do("close");
         Assert.False(StepperShown);
@@ -164,7 +167,8 @@ public class PluginTests : IDisposable
     [Fact]
     public void StepperButtonsDimAtTheEndsAndWhileCrafting()
     {
-        Assert.Contains("stepper 2 (minus on, plus off)", Run("open", "plus"));
+        Assert.Contains("stepper 3 (minus on, plus off)", Run("have 6", "open", "plus", "plus"));
+        Assert.Contains("stepper 2 (minus on, plus on)", _host.Do("minus"));
         _host.Gui.m_craftButton.Press();
         Assert.Contains("stepper 2 (minus off, plus off)", _host.Do("open"));
         Assert.Equal(2, Amount("minus"));
@@ -176,17 +180,16 @@ public class PluginTests : IDisposable
         _host.Do("open");
         Pad.Pressed.Add("JoyDPadRight");
         Assert.Equal(1, Pad.Dir().x);
-        Assert.Equal(1, MultiCraft_Logic.instance.CurrentCraftAmount);
+        Pad.Pressed.Clear();
+
+        _host.Gui.m_craftButton.Press();
+        _host.Do("pad right");
+        Assert.Equal(1, _host.View._focus);
 
         MultiCraftPlugin.EnableGamepadInput.Value = false;
-        Assert.Equal(1, Amount("pad right"));
-        Assert.Equal(1, _host.View._focus);
-
-        MultiCraftPlugin.EnableGamepadInput.Value = true;
-        _host.Do("pad left");
-        _host.Gui.m_craftButton.Press();
-        Assert.Equal(1, Amount("pad right"));
-        Assert.Equal(1, _host.View._focus);
+        Run("open", "pad left");
+        Assert.Equal(0, _host.View._focus);
+        Assert.Equal(1, MultiCraft_Logic.instance.CurrentCraftAmount);
     }
 
     [Fact]
