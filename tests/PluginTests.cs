@@ -155,7 +155,8 @@ public class PluginTests : IDisposable
     public void StepperIsBuiltAgainForANewViewOrATornDownPanel()
     {
         _host.Do("open");
-        UnityEngine.Object.Destroy(_host.Stepper.gameObject);
+        UnityEngine.Object.Destroy(_host.View._panel.gameObject);
+        _host.View._panel = Ui.TL(null, "craft_panel", 0f, 0f, 340f, 400f);
         _host.Do("open");
         Assert.True(StepperShown);
 
