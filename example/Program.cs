@@ -73,8 +73,9 @@ public class Host
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries).Append("").Append("").ToList();
         for (; words[0] is "shift" or "ctrl"; words.RemoveAt(0))
         {
-            Input.Held.Add(words[0] == "shift" ? KeyCode.LeftShift : KeyCode.LeftControl);
-            if (words[0] == "shift")
+            bool shift = words[0] == "shift";
+            Input.Held.Add(shift ? KeyCode.LeftShift : KeyCode.LeftControl);
+            if (shift)
             {
                 ZInput.Held.Add("AltPlace");
             }

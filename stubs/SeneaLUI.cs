@@ -134,7 +134,8 @@ namespace SeneaLUI.Inv
             float x = 0f;
             foreach (string text in texts)
             {
-                var item = new Item { Root = Ui.TL(_root, "hint", x, 0f, text.Length * 8f, 24f), Width = text.Length * 8f };
+                float width = text.Length * 8f;
+                var item = new Item { Root = Ui.TL(_root, "hint", x, 0f, width, 24f), Width = width };
                 item.Text = Ui.Label(item.Root, "text", TextStyles.SegBtn, 0f, 0f, 0f, item.Width, TextAlignmentOptions.Left);
                 item.Text.text = text;
                 _items.Add(item);
